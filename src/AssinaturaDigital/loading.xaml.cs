@@ -41,7 +41,7 @@ namespace AssinaturaDigital
                       {
                           timer1.Stop();
                           LoadingWindow.Hide();
-                          new MainWindow();
+                          new MainWindow().Show();
                       }
                   }
             ));
