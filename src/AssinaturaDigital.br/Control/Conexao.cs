@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlClient;
+using System.Configuration;
 
 
 namespace AssinaturaDigital
@@ -7,10 +8,10 @@ namespace AssinaturaDigital
     class Conexao 
     {
         
-        private static string connString = "Data Source=vsrvsql.campus.example; Initial Catalog=SOLROREL_ACAD; Trusted_Connection=yes;";
+        private static string connString = ConfigurationManager.AppSettings["connString"];
         private static SqlConnection conn = null;
 
-        public static string destinoPath = @"\\10.0.0.233\assinaturadigital$\";
+        public static string destinoPath = ConfigurationManager.AppSettings["destinoPath"];
 
         public static SqlConnection obterConexao()
         {
