@@ -1,19 +1,25 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using AssinaturaDigital.br.DTO;
-using UglyToad.PdfPig;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
+using UglyToad.PdfPig.DocumentLayoutAnalysis.TextExtractor;
 using Xunit;
 
 namespace AssinaturaDigital.Tests
 {
-    public class DeclaracaoHistoricoTest
+    public class DeclaracaoHistoricoTest : IDisposable
     {
-        // A folder with the shipped templates and a font under the Windows names that the code gives,
-        // which Linux takes as literal file names; the working folder, where the font is looked for.
-        private static string Destino()
+        private string destino;
+
+        // Uma pasta com os modelos que o programa leva e uma fonte, sob os nomes Windows que o código dá
+        // (no Linux, nomes de arquivo literais); é a pasta de trabalho, onde a fonte é procurada.
+        private string Destino()
         {
-            string destino = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + "/";
+            destino = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + "/";
             Directory.CreateDirectory(destino);
             string template = Path.Combine(AppContext.BaseDirectory, "template");
             foreach (string arquivo in Directory.GetFiles(template, "*", SearchOption.AllDirectories))
@@ -23,16 +29,23 @@ namespace AssinaturaDigital.Tests
             return destino;
         }
 
+        public void Dispose()
+        {
+            Directory.SetCurrentDirectory(Path.GetTempPath());
+            Directory.Delete(destino, true);
+        }
+
+        // O texto do PDF, as linhas unidas por um espaço.
         private static string Texto(string arquivo)
         {
-            using (var pdf = PdfDocument.Open(arquivo))
-                return string.Join("\n", pdf.GetPages().Select(p => p.Text));
+            using (var pdf = UglyToad.PdfPig.PdfDocument.Open(arquivo))
+                return Regex.Replace(string.Join(" ", pdf.GetPages().Select(p => ContentOrderTextExtractor.GetText(p))), @"\s+", " ");
         }
 
         [Theory]
-        [InlineData("", "RA009")]
-        [InlineData("FR", "RA015")]
-        public void GeraDocumentoPreencheOTemplateComRodape(string alusituac, string codigoRodape)
+        [InlineData("", "DECLARAÇÃO DE MATRÍCULA", "RA009")]
+        [InlineData("FR", "DECLARAÇÃO DE FORMADO", "RA015")]
+        public void GeraDocumentoPreencheOTemplateComRodape(string alusituac, string titulo, string codigoRodape)
         {
             Conexao.destinoPath = Destino();
             var dec = new DeclaracaoHistorico
@@ -46,10 +59,49 @@ namespace AssinaturaDigital.Tests
 
             string texto = Texto(dec.geraDocumento(dec, 1));
 
+            Assert.Contains(titulo, texto);
             Assert.Contains("Maria da Silva", texto);
             Assert.Contains("20191234", texto);
             Assert.Contains("5 de Março de 2019", texto);
             Assert.Contains(codigoRodape, texto);
+        }
+
+        [Fact]
+        public void GeraDocumentoDeBolsistaProUniComObservacaoSemDataDeAutorizacao()
+        {
+            Conexao.destinoPath = Destino();
+            var dec = new DeclaracaoHistorico
+            {
+                aluno = new Aluno { alunome = "Ana Souza", matricula = "20185678", centro = 600, curcod = 101, alutipocod = 47, alusituac = "" },
+                ano = "2019",
+                semestre = "2",
+                dataAutorizacao = "",
+                obsDeclaracao = "Aluna transferida de outra instituição."
+            };
+
+            string texto = Texto(dec.geraDocumento(dec, 1));
+
+            Assert.Contains("Programa Universidade Para Todos - ProUni", texto);
+            Assert.Contains("Aluna transferida de outra instituição.", texto);
+            string hoje = DateTime.Now.ToString("d 'de' MMMM 'de' yyyy", new CultureInfo("pt-BR"));
+            Assert.Contains(hoje, texto, StringComparison.OrdinalIgnoreCase);
+        }
+
+        // No histórico (situação ""), o rodapé é o número da página sobre o total, no lugar do código do formulário.
+        [Fact]
+        public void RodapeDoHistoricoNumeraAsPaginas()
+        {
+            string arquivo = Destino() + "historico.pdf";
+            var document = new Document(PageSize.A4);
+            PdfWriter writer = PdfWriter.GetInstance(document, new FileStream(arquivo, FileMode.Create));
+            document.Open();
+
+            new DeclaracaoHistorico().OnEndPage(writer, document, "", 2);
+            document.Close();
+
+            string texto = Texto(arquivo);
+            Assert.Contains("1/2", texto);
+            Assert.DoesNotContain("RA009", texto);
         }
     }
 }
