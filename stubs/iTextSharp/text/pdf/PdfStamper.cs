@@ -1,6 +1,7 @@
 // Replaces iTextSharp 5 for this program (iTextSharp is not served here): reading a PDF to sign it, the
 // signature's visible appearance (drawn with PDFsharp) and the QR code of its validation address (QRCoder).
 using System.IO;
+using System.Linq;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.Annotations;
@@ -93,7 +94,7 @@ namespace iTextSharp.text.pdf
                 var text = new Paragraph();
                 text.runs.Add(new Run { text = Layer2Text, size = size });
                 var lines = text.Lines(gfx, width);
-                if (size <= 1.5 || lines.Count * size * 1.25 <= bounds.Height)
+                if (size <= 1.5 || lines.Sum(l => l.Height) <= bounds.Height)
                 {
                     text.Draw(gfx, lines, left, 0, width);
                     return;
