@@ -87,6 +87,25 @@ namespace AssinaturaDigital.Tests
             Assert.Contains(hoje, texto, StringComparison.OrdinalIgnoreCase);
         }
 
+        // Cada curso de tecnologia tem o seu modelo: o nome do curso impresso é o do modelo escolhido.
+        [Fact]
+        public void GeraDocumentoUsaOModeloDoCurso()
+        {
+            Conexao.destinoPath = Destino();
+            File.WriteAllText(destino + "template\\templateTADS.html", "<p>TADS: #012</p>");
+            File.WriteAllText(destino + "template\\templateTGF.html", "<p>TGF: #012</p>");
+            var dec = new DeclaracaoHistorico
+            {
+                aluno = new Aluno { alunome = "Pedro Lima", matricula = "20192345", centro = 600, curcod = 125, alusituac = "" },
+                ano = "2019",
+                semestre = "1",
+                dataAutorizacao = "2019-03-05",
+                obsDeclaracao = ""
+            };
+
+            Assert.Contains("TADS: Tecnologia em Análise e Desenvolvimento de Sistemas", Texto(dec.geraDocumento(dec, 1)));
+        }
+
         // No histórico (situação ""), o rodapé é o número da página sobre o total, no lugar do código do formulário.
         [Fact]
         public void RodapeDoHistoricoNumeraAsPaginas()

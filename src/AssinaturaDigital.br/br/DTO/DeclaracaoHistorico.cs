@@ -276,11 +276,11 @@ namespace AssinaturaDigital.br.DTO
                     curso = "graduação em Administração";
                     break;
                 case 125:
-                    templateEmail = "templateTGF.html";
+                    templateEmail = "templateTADS.html";
                     curso = "Tecnologia em Análise e Desenvolvimento de Sistemas";
                     break;
                 case 126:
-                    templateEmail = "templateTADS.html";
+                    templateEmail = "templateTGF.html";
                     curso = "Tecnologia em Gestão Financeira";
                     break;
             }
