@@ -50,6 +50,7 @@ namespace AssinaturaDigital.br.DTO
                     cont.fmoedSimbolo = result["fmoeda_chr_simbolo"].ToString();
                     cont.qtdParcelas = Convert.ToInt32(result["qtdParcelas"]);
                 }
+                conn.Close();
 
             }
             catch (Exception e)

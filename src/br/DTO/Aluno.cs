@@ -45,6 +45,7 @@ namespace AssinaturaDigital.br.DTO
                     al.curcod = System.Convert.ToInt32(reader["curcod"]);
                     al.alutipocod = System.Convert.ToInt32(reader["alutipo_cod"]);
                 }
+                myConnection.Close();
             }
             catch (Exception e)
             {

@@ -172,6 +172,7 @@ namespace AssinaturaDigital.br.DTO
                     declaracao.obsResposta = readDeclaracao["observacao_resposta"].ToString();
                     declaracao.obsDeclaracao = readDeclaracao["Observacao_declaracao"].ToString();
                 }
+                conexao.Close();
             } catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
@@ -413,6 +414,7 @@ namespace AssinaturaDigital.br.DTO
                     dec.aluno.centro = Convert.ToInt32(readNotas["centro"]);
                     c = c + 1;
                 }
+                conexao.Close();
             }
             catch (Exception ex)
             {
@@ -438,6 +440,7 @@ namespace AssinaturaDigital.br.DTO
                     dec.descSituac = readDeclaracao["DESC_SIT"].ToString();
                     dec.aluno.curriculo = Convert.ToInt32(readDeclaracao["alucurric"]);
                  }        
+                conexao.Close();
             }
             catch (Exception ex)
             {
@@ -481,6 +484,7 @@ namespace AssinaturaDigital.br.DTO
                     historico = historico + "</tr>";
                     discount = discount + 1;
                 }
+                conexao.Close();
                 historico = historico + "</table>";
                 historico = historico.Replace("#01", "<font align=center>");
                 historico = historico.Replace("#02", "</font>");
