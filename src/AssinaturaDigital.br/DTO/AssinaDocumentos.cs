@@ -186,6 +186,7 @@ namespace AssinaturaDigital.br.DTO
             catch (SqlException e)
             {
                 MessageBox.Show(e.Message);
+                throw;
             }
 
             finally
@@ -220,6 +221,7 @@ namespace AssinaturaDigital.br.DTO
             catch (InvalidOperationException exLogin)
             {
                 MessageBox.Show(exLogin.Message);
+                throw;
             }
 
             finally
