@@ -37,7 +37,7 @@ namespace AssinaturaDigital
                       {
                           progressBar1.Value += 1;
                       }
-                      else
+                      else if (timer1.Enabled)
                       {
                           timer1.Stop();
                           LoadingWindow.Hide();
