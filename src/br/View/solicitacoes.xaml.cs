@@ -85,7 +85,7 @@ namespace AssinaturaDigital.br.View
 
         private void toggleCheckBox(object sender, RoutedEventArgs e)
         {
-            CheckAllBoxes(this, (bool)this.chkMarcarTodos.IsChecked);
+            CheckAllBoxes(lbDeclaracoes, (bool)this.chkMarcarTodos.IsChecked);
         }
 
         public static void CheckAllBoxes(DependencyObject obj, bool isChecked)
