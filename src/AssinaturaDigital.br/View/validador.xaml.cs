@@ -168,6 +168,7 @@ namespace AssinaturaDigital.br.View
 
             string caminhoNomeArquivo = pathDestino + hisDeclaracao.docAssinado.nomeArquivo;
             string caminhoTXTNomeArquivo = pathDestino + hisDeclaracao.docAssinado.txtArquivo;
+            string arquivoSalvo = "";
 
             try
             {
@@ -183,6 +184,7 @@ namespace AssinaturaDigital.br.View
                 // Process save file dialog box results
                 if (result == true)
                 {
+                    arquivoSalvo = saveFileDialog.FileName;
                     File.Copy(caminhoNomeArquivo, saveFileDialog.FileName, true);
 
                     if (File.Exists(saveFileDialog.FileName))
@@ -198,7 +200,7 @@ namespace AssinaturaDigital.br.View
             }
             finally
             {
-                if (File.Exists(caminhoNomeArquivo))
+                if (File.Exists(caminhoNomeArquivo) && !String.Equals(Path.GetFullPath(caminhoTXTNomeArquivo), arquivoSalvo, StringComparison.OrdinalIgnoreCase))
                 {
                     File.Delete(caminhoTXTNomeArquivo);
                 }
