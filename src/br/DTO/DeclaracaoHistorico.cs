@@ -14,7 +14,7 @@ namespace AssinaturaDigital.br.DTO
     public class DeclaracaoHistorico
     {
         private string periodo = "";
-        private string templateEmail;
+        private string templateDocumento;
         private string destino = Conexao.destinoPath;
         public int idSolicitacao { get; set; }
         public bool checkbox { get; set; }
@@ -273,28 +273,28 @@ namespace AssinaturaDigital.br.DTO
             switch (dec.aluno.curcod)
             {
                 case 101:
-                    templateEmail = "templateADM.html";
+                    templateDocumento = "templateADM.html";
                     curso = "graduação em Administração";
                     break;
                 case 125:
-                    templateEmail = "templateTADS.html";
+                    templateDocumento = "templateTADS.html";
                     curso = "Tecnologia em Análise e Desenvolvimento de Sistemas";
                     break;
                 case 126:
-                    templateEmail = "templateTGF.html";
+                    templateDocumento = "templateTGF.html";
                     curso = "Tecnologia em Gestão Financeira";
                     break;
             }
 
             if (dec.aluno.alusituac == "FR")
             {
-                templateEmail = "templateFormado.html";
+                templateDocumento = "templateFormado.html";
             }
 
             if (tipoDocumento == 2)
             {
                 carregaDadosHistorico(dec);
-                templateEmail = "templateHistorico.html";
+                templateDocumento = "templateHistorico.html";
 
                 // Definindo o historico do aluno.
                 historicoEscolar = historicoAluno(dec.aluno.matricula.ToString(), dec.aluno.curriculo.ToString());
@@ -331,7 +331,7 @@ namespace AssinaturaDigital.br.DTO
             int i = 0;
 
             WebClient wc = new WebClient();
-            string htmlText = wc.DownloadString(destino + "template\\" + templateEmail);
+            string htmlText = wc.DownloadString(destino + "template\\" + templateDocumento);
             htmlText = htmlText.Replace("#001", "<img align='right' src='" + destino + "template\\bibliotecas\\img\\logo_nova.gif' style='width: 150px: height: 50px;'>");
             htmlText = htmlText.Replace("#002", dec.aluno.alunome);
             htmlText = htmlText.Replace("#003", dec.aluno.matricula);
@@ -392,26 +392,26 @@ namespace AssinaturaDigital.br.DTO
                 cmdDados.Parameters.Add("@semestre", SqlDbType.VarChar).Value = dec.semestre;
                 cmdDados.Parameters.Add("@matricula", SqlDbType.VarChar).Value = dec.aluno.matricula;
                 cmdDados.Parameters.Add("@id_solicitacao", SqlDbType.VarChar).Value = dec.idSolicitacao;
-                SqlDataReader readNotas = cmdDados.ExecuteReader();
+                SqlDataReader readDados = cmdDados.ExecuteReader();
                 int c = 0;
-                while (readNotas.Read())
+                while (readDados.Read())
                 {
-                    dec.aluno.alusex = Convert.ToInt32(readNotas["alusex"]);
+                    dec.aluno.alusex = Convert.ToInt32(readDados["alusex"]);
                     if (c > 0)
                     { 
-                        periodo = periodo + " e " + readNotas["turperiodo"].ToString() + "º";
+                        periodo = periodo + " e " + readDados["turperiodo"].ToString() + "º";
                     }
                     else
                     {
-                        periodo = readNotas["turperiodo"].ToString() + "º";
+                        periodo = readDados["turperiodo"].ToString() + "º";
                     }
 
-                    dec.aluno.turperiodo = Convert.ToInt32(readNotas["turperiodo"]);
-                    dec.obsDeclaracao = readNotas["observacao_declaracao"].ToString();
-                    dec.dataAutorizacao = readNotas["data_autorizacao"].ToString();
+                    dec.aluno.turperiodo = Convert.ToInt32(readDados["turperiodo"]);
+                    dec.obsDeclaracao = readDados["observacao_declaracao"].ToString();
+                    dec.dataAutorizacao = readDados["data_autorizacao"].ToString();
 
-                    dec.aluno.curcod = Convert.ToInt32(readNotas["curcod"]);
-                    dec.aluno.centro = Convert.ToInt32(readNotas["centro"]);
+                    dec.aluno.curcod = Convert.ToInt32(readDados["curcod"]);
+                    dec.aluno.centro = Convert.ToInt32(readDados["centro"]);
                     c = c + 1;
                 }
                 conexao.Close();
@@ -453,7 +453,7 @@ namespace AssinaturaDigital.br.DTO
         {
             string historico = "";
             string tdColor="";
-            int discount = 0;
+            int qtdDisciplinas = 0;
             try
             {
                 SqlConnection conexao = Conexao.obterConexao();
@@ -461,28 +461,28 @@ namespace AssinaturaDigital.br.DTO
                 cmdHistorico.CommandType = CommandType.StoredProcedure;
                 cmdHistorico.Parameters.Add("@matricula", SqlDbType.VarChar).Value = matricula;
                 cmdHistorico.Parameters.Add("@curriculo", SqlDbType.VarChar).Value = curriculo;
-                SqlDataReader readeHistorico = cmdHistorico.ExecuteReader();
+                SqlDataReader readHistorico = cmdHistorico.ExecuteReader();
                 historico = "<table border=0>";
                 historico = historico + "<tr bgcolor=#000000 color=#FFFFFF><td width=5%>#01Código#02</td><td width=30%>#01Disciplina#02</td><td width=3%>#01Pe.#02</td><td width=5%>#01C.H#02</td><td width=5%>#01Créditos#02</td><td width=5%>#01Sem/Ano#02</td><td width=5%>#01Me.#02</td><td width=3%>#01F.#02</td></tr>";
-                while (readeHistorico.Read())
+                while (readHistorico.Read())
                 {
-                    if (Convert.ToInt32(readeHistorico["DISSEM"]) % 2 == 0)
+                    if (Convert.ToInt32(readHistorico["DISSEM"]) % 2 == 0)
                     {
                         tdColor = "bgcolor=#CCCCCC";
                     } else {
                         tdColor = "" ;
                     }
                     historico = historico + "<tr " + tdColor + ">";
-                    historico = historico + "<td>#01" + readeHistorico["DISCOD"].ToString() + "#02</td>";
-                    historico = historico + "<td>" + readeHistorico["DISNOM"].ToString() + "</td>";
-                    historico = historico + "<td>#01" + readeHistorico["DISSEM"].ToString() + "#02</td>";
-                    historico = historico + "<td>#01" + readeHistorico["HISALR"].ToString() + "#02</td>";
-                    historico = historico + "<td>#01" + readeHistorico["DISCRE"].ToString() + "#02</td>";
-                    historico = historico + "<td>#01" + readeHistorico["Hissem"].ToString() + "/" + readeHistorico["Hisano"].ToString() + "#02</td>";
-                    historico = historico + "<td>#01" + readeHistorico["NOTCOD"].ToString() + "#02</td>";
-                    historico = historico + "<td>#01" + readeHistorico["HISFAL"].ToString() + "#02</td>";
+                    historico = historico + "<td>#01" + readHistorico["DISCOD"].ToString() + "#02</td>";
+                    historico = historico + "<td>" + readHistorico["DISNOM"].ToString() + "</td>";
+                    historico = historico + "<td>#01" + readHistorico["DISSEM"].ToString() + "#02</td>";
+                    historico = historico + "<td>#01" + readHistorico["HISALR"].ToString() + "#02</td>";
+                    historico = historico + "<td>#01" + readHistorico["DISCRE"].ToString() + "#02</td>";
+                    historico = historico + "<td>#01" + readHistorico["Hissem"].ToString() + "/" + readHistorico["Hisano"].ToString() + "#02</td>";
+                    historico = historico + "<td>#01" + readHistorico["NOTCOD"].ToString() + "#02</td>";
+                    historico = historico + "<td>#01" + readHistorico["HISFAL"].ToString() + "#02</td>";
                     historico = historico + "</tr>";
-                    discount = discount + 1;
+                    qtdDisciplinas = qtdDisciplinas + 1;
                 }
                 conexao.Close();
                 historico = historico + "</table>";
