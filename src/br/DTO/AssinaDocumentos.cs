@@ -60,7 +60,7 @@ namespace AssinaturaDigital.br.DTO
             }
             catch (Exception e)
             {
-                MessageBox.Show(e.Message.ToString(), "Atenção", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(e.Message, "Atenção", MessageBoxButton.OK, MessageBoxImage.Error);
 
                 if (os != null)
                     os.Close();
@@ -146,7 +146,7 @@ namespace AssinaturaDigital.br.DTO
 
             for (int i = 0; i < chain.Count; i++)
             {
-                Org.BouncyCastle.X509.X509Certificate cert = (Org.BouncyCastle.X509.X509Certificate)chain[i];
+                Org.BouncyCastle.X509.X509Certificate cert = chain[i];
                 string tsaUrl = iTextSharp.text.pdf.security.CertificateUtil.GetTSAURL(cert);
                 if (tsaUrl != null)
                 {
@@ -156,7 +156,7 @@ namespace AssinaturaDigital.br.DTO
             }
 
             var crlList = new List<iTextSharp.text.pdf.security.ICrlClient>();
-            crlList.Add(new iTextSharp.text.pdf.security.CrlClientOnline((IList<Org.BouncyCastle.X509.X509Certificate>)chain));
+            crlList.Add(new iTextSharp.text.pdf.security.CrlClientOnline(chain));
 
             AssinaDocumentos appSigner = new AssinaDocumentos();
 

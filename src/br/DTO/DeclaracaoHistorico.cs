@@ -363,7 +363,7 @@ namespace AssinaturaDigital.br.DTO
             
             for (var k = 0; k < parsedHtmlElements.Count; k++)
             {
-                document.Add((IElement)parsedHtmlElements[k]);
+                document.Add(parsedHtmlElements[k]);
                 if (i != pdfWriter.PageNumber && tipoDocumento == 2)
                 {
                     OnEndPage(pdfWriter, document, "", numPages);
