@@ -158,11 +158,7 @@ namespace AssinaturaDigital.br.DTO
             var crlList = new List<iTextSharp.text.pdf.security.ICrlClient>();
             crlList.Add(new iTextSharp.text.pdf.security.CrlClientOnline(chain));
 
-            AssinaDocumentos appSigner = new AssinaDocumentos();
-
-            bool status = appSigner.Sign(src, dest, dec, chain, _X509Cert, "SHA-256", iTextSharp.text.pdf.security.CryptoStandard.CMS, crlList, ocspClient, tsaClient, 0);
-
-            return status;
+            return Sign(src, dest, dec, chain, _X509Cert, "SHA-256", iTextSharp.text.pdf.security.CryptoStandard.CMS, crlList, ocspClient, tsaClient, 0);
         }
 
         public string codTokenDocumentoGerar()
