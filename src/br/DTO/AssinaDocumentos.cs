@@ -163,7 +163,7 @@ namespace AssinaturaDigital.br.DTO
 
         public string codTokenDocumentoGerar()
         {
-            string codTokenanterior = "";
+            string codTokenDocumento = "";
             SqlConnection conn = null;
             
             try
@@ -176,7 +176,7 @@ namespace AssinaturaDigital.br.DTO
 
                 while (dr.Read())
                 {
-                    codTokenanterior = dr["codTokenDocumento"].ToString();
+                    codTokenDocumento = dr["codTokenDocumento"].ToString();
                 }
             }
             catch (SqlException e)
@@ -190,7 +190,7 @@ namespace AssinaturaDigital.br.DTO
                 Conexao.fecharConexao();
             }
 
-            return codTokenanterior;
+            return codTokenDocumento;
         }
 
         public void registraDocAssinado(DeclaracaoHistorico dec)
