@@ -24,9 +24,6 @@ namespace AssinaturaDigital.br.View
 
         public void ShowDocumentos(DeclaracaoHistorico dec)
         {
-            List<DetalhesRow> detalhes = new List<DetalhesRow>();
-
-            
             if (dec.aluno.alusituac == "FR")
             {
                 btnDecMat.Visibility = Visibility.Collapsed;
@@ -60,10 +57,10 @@ namespace AssinaturaDigital.br.View
             {
                 if (File.Exists(nomeArquivo))
                 {
-                    System.Diagnostics.Process apge = new System.Diagnostics.Process();
-                    apge.StartInfo.FileName = nomeArquivo;
-                    apge.Start();
-                    apge.WaitForExit();
+                    System.Diagnostics.Process process = new System.Diagnostics.Process();
+                    process.StartInfo.FileName = nomeArquivo;
+                    process.Start();
+                    process.WaitForExit();
                     File.Delete(nomeArquivo);
                 }
                 else
@@ -96,10 +93,10 @@ namespace AssinaturaDigital.br.View
             {
                 if (File.Exists(nomeArquivo))
                 {
-                    System.Diagnostics.Process apge = new System.Diagnostics.Process();
-                    apge.StartInfo.FileName = nomeArquivo;
-                    apge.Start();
-                    apge.WaitForExit();
+                    System.Diagnostics.Process process = new System.Diagnostics.Process();
+                    process.StartInfo.FileName = nomeArquivo;
+                    process.Start();
+                    process.WaitForExit();
                     File.Delete(nomeArquivo);
                 }
                 else
@@ -132,10 +129,10 @@ namespace AssinaturaDigital.br.View
             {
                 if (File.Exists(nomeArquivo))
                 {
-                    System.Diagnostics.Process apge = new System.Diagnostics.Process();
-                    apge.StartInfo.FileName = nomeArquivo;
-                    apge.Start();
-                    apge.WaitForExit();
+                    System.Diagnostics.Process process = new System.Diagnostics.Process();
+                    process.StartInfo.FileName = nomeArquivo;
+                    process.Start();
+                    process.WaitForExit();
                     File.Delete(nomeArquivo);
                 }
                 else
