@@ -128,14 +128,14 @@ namespace AssinaturaDigital.br.View
 
 
 
-            foreach (DeclaracaoHistorico cts in lbDeclaracoes.Items)
+            foreach (DeclaracaoHistorico solicitacao in lbDeclaracoes.Items)
             {
              
-                if (cts.checkbox == true)
+                if (solicitacao.checkbox == true)
                 {
                   
                     
-                    lstSelecionados.Add(cts);
+                    lstSelecionados.Add(solicitacao);
                 }
             }
             if (lstSelecionados.Count == 0)
