@@ -89,7 +89,7 @@ namespace AssinaturaDigital.br.View
 
         public void abreDeclaracao(object sender, RoutedEventArgs e)
         {
-            string rota = @Conexao.destinoPath;
+            string rota = Conexao.destinoPath;
             Button btn = (Button)sender;
             DeclaracaoHistorico decHist = new DeclaracaoHistorico();
             decHist = decHist.carregaDeclaracaoAssinada(btn.Tag.ToString());
@@ -128,10 +128,10 @@ namespace AssinaturaDigital.br.View
 
         private void slcTipoDocumento_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            string selectedItem = ((ComboBoxItem)slcTipoDocumento.SelectedItem).Name.ToString();
+            string selectedItem = ((ComboBoxItem)slcTipoDocumento.SelectedItem).Name;
             
             int codTipo = 0;
-            switch (selectedItem.ToString())
+            switch (selectedItem)
             {
                 case "DecMat":
                     codTipo = 1;
