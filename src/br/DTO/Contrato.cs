@@ -56,6 +56,7 @@ namespace AssinaturaDigital.br.DTO
             catch (Exception e)
             {
                 MessageBox.Show(e.Message);
+                cont = null;
             }
             return cont;
         }

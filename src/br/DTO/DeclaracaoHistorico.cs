@@ -241,6 +241,10 @@ namespace AssinaturaDigital.br.DTO
             if (centro != 600 && centro != 601 && centro != 602 && centro != 900)
             {
                 Contrato contratoAluno = new Contrato().ContratoAluno(dec.aluno);
+                if (contratoAluno == null)
+                {
+                    return "";
+                }
                 frase3 = "<br><p>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;\r\n\t\t\t\t" +
                          "        Declaramos, ainda, que o valor total do semestre é de " + contratoAluno.fmoedSimbolo + contratoAluno.vlrContrato + " (" + contratoAluno.extensoContrato +
                          "), sendo a 1ª parcela (matrícula) no valor de " + contratoAluno.fmoedSimbolo + contratoAluno.vlrMatricula + " (" + contratoAluno.extensoMatricula + 
