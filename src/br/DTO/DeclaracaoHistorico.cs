@@ -302,6 +302,10 @@ namespace AssinaturaDigital.br.DTO
 
                 // Definindo o historico do aluno.
                 historicoEscolar = historicoAluno(dec.aluno.matricula.ToString(), dec.aluno.curriculo.ToString());
+                if (historicoEscolar == null)
+                {
+                    return "";
+                }
             }
             
             // Se mais de um período no semestre
@@ -495,6 +499,7 @@ namespace AssinaturaDigital.br.DTO
             } catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+                historico = null;
             }
             return historico;
         }
